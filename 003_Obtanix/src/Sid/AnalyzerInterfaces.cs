@@ -76,22 +76,6 @@ namespace Obtanix.Sid
     using System.Collections.Generic;
     using Obtanix.Sid.Descriptors;
 
-    /// <summary>
-    /// SpecialConversionManager casts this interface to ConversionMessages, so other
-    /// implementations fail there.
-    /// </summary>
-    public interface IUserMessages
-    {
-        void AddError(string error);
-        void AddWarning(string warning);
-        void AddInformation(string information);        
-        bool ContainsMessages { get; }
-        int ErrorCount { get; }
-        int WarningCount { get; }
-        int InformationCount { get; }
-        string ErrorsAsString { get; }
-    }
-
     public interface ISidReader
     {
         event ProgressDelegate ProgressChanged;

@@ -73,9 +73,9 @@ namespace Obtanix.SidAnalyzer
             RangeLimitDescriptor scalingMultiplier, scalingOffset;
 
             ParameterExistenceState targetName2 = CheckParameterExistenceState();
-            // A derived setting that is absent from the target is removed, and its base is not
-            // converted.
-            if (targetName2 == ParameterExistenceState.ExistInTarget)
+            // A derived setting that is absent from the source, or outside the settings group, is
+            // removed, and its base is not converted here.
+            if (targetName2 == ParameterExistenceState.InSource)
             { }
             else
             {

@@ -267,9 +267,4 @@ namespace Obtanix.SidAnalyzer
             return (value & (1 << pos)) != 0;
         }
     }
-
-    public interface ISidDifferencesCallbackExtended : ISidDifferencesCallback
-    {
-        void ClassifySettings(Obtanix.Sid.IParameterDescriptor referenceParameterDescriptor, IEnumerable<ParameterDifferenceTypeExtended> differences);
-    }
 }

@@ -365,8 +365,8 @@ namespace Obtanix.SidParameterMapper
         public SidSourceSetElements SidSourceSets;
 
         /// <summary>
-        /// Not marked XmlIgnore, so this list is serialized along with the map. It stays null until
-        /// SelectActiveConversions creates it.
+        /// Not marked XmlIgnore, so this list is serialized along with the map. The constructor creates
+        /// it empty and SelectActiveConversions starts it afresh.
         /// </summary>
         public List<SidSourceSetElement> SelectedSourceSidSets { get; set; }
 
@@ -379,9 +379,10 @@ namespace Obtanix.SidParameterMapper
 
         public SidTargetElement() 
         {
-            // Always set, including when XmlSerializer builds the object, so ActiveConversions is
-            // never null after construction.
+            // Always set, including when XmlSerializer builds the object, so ActiveConversions and
+            // SelectedSourceSidSets are never null after construction.
             ActiveConversions = new Dictionary<string, List<ConversionElement>>();
+            SelectedSourceSidSets = new List<SidSourceSetElement>();
         }
 
         public SidTargetElement(string targetID):this()
@@ -397,8 +398,7 @@ namespace Obtanix.SidParameterMapper
         #region Methods
 
         /// <summary>
-        /// Appends without clearing. Calling it again adds the same sets a second time, and calling
-        /// it before SelectActiveConversions throws because the list is still null.
+        /// Appends without clearing, so calling it again adds the same sets a second time.
         /// </summary>
         public void SelectSourceSidSets(string sourceSidId)
         {
