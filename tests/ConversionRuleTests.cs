@@ -97,6 +97,11 @@ namespace Obtanix.Tests
             Assert.Equal(0.05, result.Number("SpeedSenseParams.FilterTime"));
             Assert.Equal(2.5, result.Number("TripParams.TripDelay"));
             Assert.Equal(500, result.Number("SpeedSenseParams.AccelLimit"));
+            // A map row whose value is not accessible gives the default also where the source holds the setting.
+            Assert.Equal(500, Convert(Plugin001, "MicroNetSM Version-202", new Dictionary<string, string>
+            {
+                [Config + "SpeedSenseParams.AccelLimit"] = "700"
+            }).Number("SpeedSenseParams.AccelLimit"));
             Assert.Equal("False", result["TripParams.TripLatch-SpeedProbe"]);
             Assert.Equal("Compressor 2", Convert(Plugin002, "MicroNetSM Version-204", new Dictionary<string, string>
             {

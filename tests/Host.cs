@@ -36,7 +36,8 @@ namespace Obtanix.Tests
 
         /// <summary>
         /// The settings that the special conversions of a voted-inputs source read: every
-        /// difference detection and analog redundancy management input unused.
+        /// difference detection input unused. The analog redundancy management inputs are judged
+        /// in the converted target, so the source need not hold them.
         /// </summary>
         public static Dictionary<string, string> VotedInputsSource(string gearRatio, string teeth)
         {
@@ -47,8 +48,6 @@ namespace Obtanix.Tests
             };
             for (int i = 0; i < 15; i++)
             {
-                for (int k = 0; k < 3; k++)
-                    settings[Config + "CfgLogicParams.ARM[" + i + "].Input[" + k + "]"] = "Not Used";
                 for (int k = 0; k < 2; k++)
                     settings[Config + "CfgLogicParams.DifferenceDetection[" + i + "].Input[" + k + "]"] = "Not Used";
             }

@@ -60,19 +60,19 @@ namespace Obtanix
 			_sourceSidSpecification = sourceSidSpecification;
 			_settingsAccess = settingsAccess;
 
-			// gracefully load assemblies, even if in a different folder
+			// gracefully load assemblies, even if in a different folder; registered once per process
+			System.AppDomain.CurrentDomain.AssemblyResolve -= (FindAssembly);
 			System.AppDomain.CurrentDomain.AssemblyResolve += (FindAssembly);
 		}
 
 		public static System.Reflection.Assembly FindAssembly(object sender, System.ResolveEventArgs args)
 		{
-			// The requested name is parsed but never compared, so every unresolved assembly
-			// request in the process is answered with the same library file.
+			// Only a request for the library itself is answered with its file.
 			string newAssemblyName = new System.Reflection.AssemblyName(args.Name).Name;
 			string assemblyPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + @"\Obtanix\ToolKit\SettingsConversion\9927-1838E.dll";
 
 			// Returning null lets the runtime report the load failure as it normally would.
-			if (!System.IO.File.Exists(assemblyPath))
+			if (newAssemblyName != "9927-1838E" || !System.IO.File.Exists(assemblyPath))
 				return null;
 
 			return System.Reflection.Assembly.LoadFrom(assemblyPath);

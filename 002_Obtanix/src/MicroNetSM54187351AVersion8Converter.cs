@@ -22,19 +22,20 @@ namespace Obtanix
         {
             _sourceSidSpecification = sourceSidSpecification;
             _settingsAccess = settingsAccess;
-            // Registers the resolver on every construction; each instance adds another handler to
-            // the process-wide event.
+            // Registers the resolver once per process; a later instance replaces the handler
+            // instead of adding another to the process-wide event.
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(FindAssembly);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(FindAssembly);
         }
         /// <summary>
-        /// Answers any failed assembly lookup with the same fixed file, whatever name was
-        /// requested; returns null when that file is absent so resolution fails normally.
+        /// Answers a failed lookup of the library itself with its fixed file; returns null for any
+        /// other name or when that file is absent, so resolution fails normally.
         /// </summary>
         public static Assembly FindAssembly(object sender, ResolveEventArgs args)
         {
             string assemblyName = new AssemblyName(args.Name).Name;
             string assemblyPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Obtanix\ToolKit\SettingsConversion\9927-1838E.dll";
-            if (File.Exists(assemblyPath) == false)
+            if (assemblyName != "9927-1838E" || File.Exists(assemblyPath) == false)
             {
                 return null;
             }

@@ -34,17 +34,14 @@ namespace Obtanix.SidAnalyzer
     }
 
     /// <summary>
-    /// With no map row, the field's default is its bit in the parameter's initial value, taking the
-    /// bit index from the field's position in GetFields.
+    /// Unless the map row overrides it, the field's default is its bit in the parameter's initial
+    /// value, taking the bit index from the field's position in GetFields.
     /// </summary>
     private void SetDefaultValue(ref IConvertible valueToBeSet, string bitFieldName,
         ConversionElement parameterMapData)
     {
-      if(parameterMapData != null)
-      {
-        if(parameterMapData.Default.FromSid == "No")
-          valueToBeSet = parameterMapData.Default.OverrideValue;
-      }
+      if(parameterMapData != null && parameterMapData.Default.FromSid == "No")
+        valueToBeSet = parameterMapData.Default.OverrideValue;
       else
       {
         if(this.ParameterDescriptor.InitialValue != null)

@@ -68,7 +68,7 @@ namespace Obtanix.SidAnalyzer
         public void ConvertParameters()
         {
             Assembly assembly = Assembly.GetExecutingAssembly();
-            Stream sidStream = assembly.GetManifestResourceStream("SidAnalyzer.SidFiles." + SettingsFileData.TargetSidFileName);
+            using Stream sidStream = assembly.GetManifestResourceStream("SidAnalyzer.SidFiles." + SettingsFileData.TargetSidFileName);
             SidDocumentwSettingsGroup targetSidDoc = new SidDocumentwSettingsGroup(sidStream);
 
             Stream mapStream = assembly.GetManifestResourceStream("SidAnalyzer.MapFiles." + _targetMapFileName);

@@ -31,8 +31,8 @@ namespace Obtanix.SidAnalyzer
       string parameterName = this.ParameterDescriptor.Name.EscapedName.ToString();
 
       ConversionElement parameterMapData = null;
-      // Only the first map row is used; an empty non-null list would throw here.
-      if(this.MapData != null)
+      // Only the first map row is used.
+      if(IsInMapFile())
         parameterMapData = this.MapData[0];
 
       string paramDefault = "";

@@ -261,10 +261,9 @@ namespace Obtanix.SidAnalyzer
         public static bool IsBitSet<T>(this T t, int pos)
             where T : struct, IConvertible
         {
-            // The shift is done in 32 bits, so positions of 32 or more wrap around instead of
-            // testing the high bits of the long.
+            // The shift is done in 64 bits, so positions of 32 or more test the high bits of the long.
             var value = t.ToInt64(System.Globalization.CultureInfo.CurrentCulture);
-            return (value & (1 << pos)) != 0;
+            return (value & (1L << pos)) != 0;
         }
     }
 }

@@ -29,12 +29,12 @@ namespace Obtanix.SidAnalyzer
       String parameterName = this.ParameterDescriptor.Name.EscapedName.ToString();
 
       ConversionElement parameterMapData = null;
-      if(this.MapData != null)
+      if(IsInMapFile())
         parameterMapData = this.MapData[0];
 
       ParameterExistenceState paramExistenceState = CheckParameterExistenceState();
-      // A mapped source value is only read through the map; without a map row the raw source value
-      // is used.
+      // A mapped source value is only read through the map, which falls back to the default when its
+      // value is not accessible; without a map row the raw source value is used.
       if(paramExistenceState == ParameterExistenceState.InSource)
       {
         if(parameterMapData == null)
@@ -45,6 +45,8 @@ namespace Obtanix.SidAnalyzer
         case ParameterExistenceState.InSource:
           if(IsMappedValueAccessible(parameterMapData))
             ValueFromMap(ref valueToBeSet, parameterMapData);
+          else if(parameterMapData != null)
+            SetDefaultValue(ref valueToBeSet, parameterMapData);
 
           // Clamping an existing source value gives no warning; only the NotInSource path reports
           // it.

@@ -256,13 +256,14 @@ namespace Obtanix.SidAnalyzer
         }
 
         /// <summary>
-        /// Evaluates if the parameter name was assigned
+        /// Evaluates if the parameter name was assigned, in source or, where asked, in target
         /// </summary>
-        bool IsAssigned(string parameterName, string valueOfNotAssigned)
+        bool IsAssigned(string parameterName, string valueOfNotAssigned, bool inTarget = false)
         {            
-            // Compares the text form of the source value; any value other than the given one
-            // counts as assigned.
-            if(_settingsAccess.SourceBasicSetting(parameterName).Value.ToString() == valueOfNotAssigned)
+            // Compares the text form of the source or the converted target value; any value other
+            // than the given one counts as assigned.
+            BasicSetting setting = inTarget ? _settingsAccess.TargetBasicSetting(parameterName) : _settingsAccess.SourceBasicSetting(parameterName);
+            if(setting.Value.ToString() == valueOfNotAssigned)
             {
                 return false;
             }
@@ -309,7 +310,7 @@ namespace Obtanix.SidAnalyzer
                 string targetParameterName = targetParameterPrefix + "[" + (index).ToString() + "].Input";
 
                 // If all inputs are not connected, the output block is available to be converted
-                if (!IsAssigned(targetParameterName + "[0]", valueOfNotAssigned) && !IsAssigned(targetParameterName + "[1]", valueOfNotAssigned) && !IsAssigned(targetParameterName + "[2]", valueOfNotAssigned))
+                if (!IsAssigned(targetParameterName + "[0]", valueOfNotAssigned, true) && !IsAssigned(targetParameterName + "[1]", valueOfNotAssigned, true) && !IsAssigned(targetParameterName + "[2]", valueOfNotAssigned, true))
                 {
                     targetIndexesToAssign.Add(index);
                 }

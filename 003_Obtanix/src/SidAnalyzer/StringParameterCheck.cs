@@ -29,7 +29,7 @@ namespace Obtanix.SidAnalyzer
       string parameterName = this.ParameterDescriptor.Name.EscapedName.ToString();
 
       ConversionElement parameterMapData = null;
-      if(this.MapData != null)
+      if(IsInMapFile())
         parameterMapData = this.MapData[0];
 
       string paramDefault = "";

@@ -39,16 +39,22 @@ namespace Obtanix.SidParameterMapper
         }
 
         /// <summary>
-        /// Deserializes through the reader's XmlRead and closes that reader afterwards, so the
-        /// stream passed to the stream overload is consumed and not usable after the call.
+        /// Deserializes through the reader's XmlRead and closes that reader afterwards, also when
+        /// reading fails, so the stream passed to the stream overload is consumed and not usable
+        /// after the call.
         /// </summary>
         private static SettingsConversionMap Load(MapDocumentReader mapDocReader)
         {
             XmlSerializer s = new XmlSerializer(typeof(SettingsConversionMap));
             var reader = mapDocReader.XmlRead;
-            SettingsConversionMap result = (SettingsConversionMap)s.Deserialize(reader);
-            reader.Close();
-            return result;
+            try
+            {
+                return (SettingsConversionMap)s.Deserialize(reader);
+            }
+            finally
+            {
+                reader.Close();
+            }
         }
         
         /// <summary>
