@@ -72,10 +72,10 @@ namespace Obtanix.SidAnalyzer
             NotCalculatedParameterCheck ncp;  //for non calculated parameter, base class function is used
             RangeLimitDescriptor scalingMultiplier, scalingOffset;
 
-            ParameterExistenceState targetName2 = CheckParameterExistenceState();
+            ParameterExistenceState paramExistenceState = CheckParameterExistenceState();
             // A derived setting that is absent from the source, or outside the settings group, is
             // removed, and its base is not converted here.
-            if (targetName2 == ParameterExistenceState.InSource)
+            if (paramExistenceState == ParameterExistenceState.InSource)
             { }
             else
             {
@@ -83,7 +83,7 @@ namespace Obtanix.SidAnalyzer
                 return;
             }
 
-            // The base must be converted before line 826 reads its value from the target settings.
+            // The base must be converted before its value is read from the target settings below.
             ncp = new NotCalculatedParameterCheck(OtherSidSpecfication, BaseParameterDescriptor, new List<string> { converterData.SettingsGroup });
             ncp.Convert(settingsAccess, userMessages, converterData, mapData); //to convert the parent base parameter
 

@@ -45,11 +45,11 @@ namespace Obtanix.SidAnalyzer
         /// </summary>
         protected bool IsSettingsFilePartial()
         {
-            object fieldValue = GetInstanceProp(this.GetType(), this, "SettingsAccess");
-            object fieldValue2 = GetInstanceProp(fieldValue.GetType(), fieldValue, "SourceSettings"); //SettingsAccess.SourceSettings
-            object fieldValue3 = GetInstanceProp(fieldValue2.GetType(), fieldValue2, "IsPartial");
+            object settingsAccess = GetInstanceProp(this.GetType(), this, "SettingsAccess");
+            object sourceSettings = GetInstanceProp(settingsAccess.GetType(), settingsAccess, "SourceSettings"); //SettingsAccess.SourceSettings
+            object isPartial = GetInstanceProp(sourceSettings.GetType(), sourceSettings, "IsPartial");
 
-            return (bool)fieldValue3;
+            return (bool)isPartial;
         }
 
         private static object GetInstanceProp(Type type, object instance, string propertyName)

@@ -72,11 +72,11 @@ namespace Obtanix.SidParameterMapper
         /// Overwrites the file if it already exists. Serializes with the runtime type of the
         /// argument, so a derived instance keeps its extra members.
         /// </summary>
-        public static void Save(string file, SettingsConversionMap @new)
+        public static void Save(string file, SettingsConversionMap mapData)
         {
-            XmlSerializer s = new XmlSerializer(@new.GetType());
+            XmlSerializer s = new XmlSerializer(mapData.GetType());
             StreamWriter streamWriter = File.CreateText(file);
-            s.Serialize(streamWriter, @new);
+            s.Serialize(streamWriter, mapData);
             streamWriter.Flush();
             streamWriter.Close();
         }
