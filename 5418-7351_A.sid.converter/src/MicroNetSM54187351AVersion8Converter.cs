@@ -39,8 +39,7 @@ namespace Obtanix
             {
                 return null;
             }
-            Assembly assembly = Assembly.LoadFrom(assemblyPath);
-            return assembly;
+            return Assembly.LoadFrom(assemblyPath);
         }
 
         public void Convert(IUserMessages userMessages)

@@ -27,7 +27,7 @@ namespace Obtanix.SidAnalyzer
     {
       if(!IsInCurrentSettingsGroup())
         return ParameterExistenceState.OutsideCurrentSettingsGroup;
-      else if(ExistInSource(this.ParameterDescriptor.Name.EscapedName.ToString() + "-" + bitFieldName))
+      else if(ExistInSource(this.ParameterDescriptor.Name.EscapedName + "-" + bitFieldName))
         return ParameterExistenceState.InSource;
 
       return ParameterExistenceState.NotInSource;
@@ -46,7 +46,7 @@ namespace Obtanix.SidAnalyzer
       {
         if(this.ParameterDescriptor.InitialValue != null)
         {
-          IConvertible initialValue = this.ParameterDescriptor.InitialValue.AsInt();
+          int initialValue = this.ParameterDescriptor.InitialValue.AsInt();
 
           BitFieldDescriptor[] bitfields = (this.ParameterDescriptor.DataTypeDescriptor
               as BitFieldsDescriptor).GetFields();
@@ -60,7 +60,7 @@ namespace Obtanix.SidAnalyzer
               break;
             }
           }
-          valueToBeSet = SidDifferencesUtils.IsBitSet<int>((int)initialValue, bitPosition);
+          valueToBeSet = SidDifferencesUtils.IsBitSet<int>(initialValue, bitPosition);
         }
       }
     }
@@ -84,15 +84,15 @@ namespace Obtanix.SidAnalyzer
           as BitFieldsDescriptor).GetFields();
       foreach(BitFieldDescriptor bitField in bitfields)
       {
-        ConversionElement bitFieldMapData = GetBitFieldMapData(bitField.Name.ToString());
-        ConvertBit(bitField.Name.ToString(), bitFieldMapData);
+        ConversionElement bitFieldMapData = GetBitFieldMapData(bitField.Name);
+        ConvertBit(bitField.Name, bitFieldMapData);
       }
     }
 
     private void ConvertBit(string bitFieldName, ConversionElement bitFieldMapData)
     {
       IConvertible valueToBeSet = 0;
-      string parameterName = this.ParameterDescriptor.Name.EscapedName.ToString() + "-" + bitFieldName;
+      string parameterName = this.ParameterDescriptor.Name.EscapedName + "-" + bitFieldName;
       ParameterExistenceState paramExistenceState = CheckParameterExistenceState(bitFieldName);
 
       switch(paramExistenceState)

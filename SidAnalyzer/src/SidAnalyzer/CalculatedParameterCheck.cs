@@ -64,8 +64,8 @@ namespace Obtanix.SidAnalyzer
         public override void Convert(ISettingsAccess2 settingsAccess, IUserMessages userMessages, ConverterData converterData, List<ConversionElement> mapData)
         {
             base.Convert(settingsAccess, userMessages, converterData, mapData);
-            string targetName = ParameterDescriptor.Name.EscapedName.ToString();
-            string sourceName = BaseParameterDescriptor.Name.EscapedName.ToString();
+            string targetName = ParameterDescriptor.Name.EscapedName;
+            string sourceName = BaseParameterDescriptor.Name.EscapedName;
 
             IConvertible targetCalculatedValue;
 
@@ -93,8 +93,8 @@ namespace Obtanix.SidAnalyzer
 
             // Target value = multiplier × converted base value + offset, checked against the
             // target range before it is stored.
-            targetCalculatedValue = (IConvertible)(scalingMultiplier.ConstantValue.AsDouble() * SettingsAccess.TargetBasicSetting(sourceName).Value.ToDouble(System.Globalization.CultureInfo.InvariantCulture) + scalingOffset.ConstantValue.AsDouble());
-            IsValueRangeChecked(ref targetCalculatedValue, (Obtanix.Sid.Descriptors.ParameterDescriptor)ParameterDescriptor);
+            targetCalculatedValue = scalingMultiplier.ConstantValue.AsDouble() * SettingsAccess.TargetBasicSetting(sourceName).Value.ToDouble(System.Globalization.CultureInfo.InvariantCulture) + scalingOffset.ConstantValue.AsDouble();
+            IsValueRangeChecked(ref targetCalculatedValue, ParameterDescriptor);
             SettingsAccess.AddTargetBasicSetting(targetName, targetCalculatedValue.ToDouble(System.Globalization.CultureInfo.InvariantCulture));
 
 

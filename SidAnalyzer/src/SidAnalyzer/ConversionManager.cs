@@ -47,9 +47,8 @@ namespace Obtanix.SidAnalyzer
         {
             object settingsAccess = GetInstanceProp(this.GetType(), this, "SettingsAccess");
             object sourceSettings = GetInstanceProp(settingsAccess.GetType(), settingsAccess, "SourceSettings"); //SettingsAccess.SourceSettings
-            object isPartial = GetInstanceProp(sourceSettings.GetType(), sourceSettings, "IsPartial");
 
-            return (bool)isPartial;
+            return (bool)GetInstanceProp(sourceSettings.GetType(), sourceSettings, "IsPartial");
         }
 
         private static object GetInstanceProp(Type type, object instance, string propertyName)
@@ -60,9 +59,7 @@ namespace Obtanix.SidAnalyzer
             // used.
             PropertyInfo property = properties.FirstOrDefault(field => field.Name.Contains(propertyName));
 
-            PropertyInfo prop = type.GetProperty(property.Name, flags);
-            var result = prop.GetValue(instance);
-            return result;
+            return property.GetValue(instance);
         }
 
         public void ConvertParameters()
@@ -72,9 +69,7 @@ namespace Obtanix.SidAnalyzer
             SidDocumentwSettingsGroup targetSidDoc = new SidDocumentwSettingsGroup(sidStream);
 
             Stream mapStream = assembly.GetManifestResourceStream("SidAnalyzer.MapFiles." + _targetMapFileName);
-            SettingsConversionMap settingsConversions = new SettingsConversionMap();
-            
-            settingsConversions = SettingsConversionMap.Load(mapStream);
+            SettingsConversionMap settingsConversions = SettingsConversionMap.Load(mapStream);
             // SelectActiveConversions below rebuilds this list itself, so this earlier call has no
             // effect on the result.
             settingsConversions.SidTarget.SelectSourceSidSets(SettingsFileData.SourceSidSpecification);
@@ -91,14 +86,13 @@ namespace Obtanix.SidAnalyzer
             foreach (ParameterConversion settingDif in differences.Differences)
             {
                 List<ConversionElement> settingConversion = null;
-                string paramConvName = settingDif.ParameterName.ToString();
+                string paramConvName = settingDif.ParameterName;
                 // Derived target parameters whose names contain "Calc" share the map entry of the
                 // name before it. For example, "SpeedCalc" looks up "Speed".
                 if(paramConvName.Contains("Calc"))
                     paramConvName = paramConvName.Substring(0, paramConvName.IndexOf("Calc"));
                 if (settingsConversions.SidTarget.ActiveConversions.ContainsKey(paramConvName))
                 {
-                    settingConversion = new List<ConversionElement>();
                     settingConversion = settingsConversions.SidTarget.ActiveConversions[paramConvName];
                 }
 

@@ -28,16 +28,12 @@ namespace Obtanix.SidAnalyzer
       base.Convert(settingsAccess, userMessages, converterData, mapData);
 
       IConvertible valueToBeSet = 0;
-      string parameterName = this.ParameterDescriptor.Name.EscapedName.ToString();
+      string parameterName = this.ParameterDescriptor.Name.EscapedName;
 
       ConversionElement parameterMapData = null;
       // Only the first map row is used.
       if(IsInMapFile())
         parameterMapData = this.MapData[0];
-
-      string paramDefault = "";
-      if (this.ParameterDescriptor.InitialValue != null)
-        paramDefault = this.ParameterDescriptor.InitialValue.ToString();
 
       ParameterExistenceState paramExistenceState = CheckParameterExistenceState();
       switch(paramExistenceState)

@@ -26,7 +26,7 @@ namespace Obtanix.SidAnalyzer
       base.Convert(settingsAccess, userMessages, converterData, mapData);
 
       IConvertible valueToBeSet = 0;
-      String parameterName = this.ParameterDescriptor.Name.EscapedName.ToString();
+      String parameterName = this.ParameterDescriptor.Name.EscapedName;
 
       ConversionElement parameterMapData = null;
       if(IsInMapFile())
@@ -50,7 +50,6 @@ namespace Obtanix.SidAnalyzer
 
           // Clamping an existing source value gives no warning; only the NotInSource path reports
           // it.
-          IConvertible checkValue = valueToBeSet;
           IsValueRangeChecked(ref valueToBeSet, this.ParameterDescriptor);
 
           // Stored as double, so a non-numeric mapped text throws here.
@@ -63,7 +62,7 @@ namespace Obtanix.SidAnalyzer
           else
             SetDefaultValue(ref valueToBeSet, parameterMapData);
 
-          checkValue = valueToBeSet;
+          IConvertible checkValue = valueToBeSet;
           if(IsValueRangeChecked(ref valueToBeSet, this.ParameterDescriptor))
             userMessages.AddWarning(parameterName + ": Source value modified based on the Target range value " +
                   "from: " + checkValue.ToString() + " to: " + valueToBeSet.ToString());

@@ -83,7 +83,7 @@ namespace Obtanix.SidAnalyzer
       // &&.
       if(!IsInCurrentSettingsGroup() & !this.SettingsFileData.IsSourceSetingsFilePartial)
         return ParameterExistenceState.OutsideCurrentSettingsGroup;
-      else if(ExistInSource(this.ParameterDescriptor.Name.EscapedName.ToString()))
+      else if(ExistInSource(this.ParameterDescriptor.Name.EscapedName))
         return ParameterExistenceState.InSource;
       else
       {

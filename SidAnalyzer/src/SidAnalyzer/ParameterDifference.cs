@@ -42,7 +42,7 @@ namespace Obtanix.SidAnalyzer
     {
       get
       {
-        return this.ParameterDescriptor.Name.EscapedName.ToString();
+        return this.ParameterDescriptor.Name.EscapedName;
       }
     }
   }

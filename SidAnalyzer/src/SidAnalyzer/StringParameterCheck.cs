@@ -26,15 +26,11 @@ namespace Obtanix.SidAnalyzer
 
       // Starts empty, so when neither map nor initial value applies an empty string is written.
       IConvertible valueToBeSet = "";
-      string parameterName = this.ParameterDescriptor.Name.EscapedName.ToString();
+      string parameterName = this.ParameterDescriptor.Name.EscapedName;
 
       ConversionElement parameterMapData = null;
       if(IsInMapFile())
         parameterMapData = this.MapData[0];
-
-      string paramDefault = "";
-      if(this.ParameterDescriptor.InitialValue != null)
-        paramDefault = this.ParameterDescriptor.InitialValue.ToString();
 
       switch(CheckParameterExistenceState())
       {

@@ -234,7 +234,7 @@ namespace Obtanix.SidParameterMapper
             foreach (MappingElement element in List)
             {
                 if (element.SourceValue != null && element.TargetValue != null)
-                    dict[element.SourceValue.ToString()] = element.TargetValue.ToString();
+                    dict[element.SourceValue] = element.TargetValue;
             }
         }
 
@@ -246,7 +246,7 @@ namespace Obtanix.SidParameterMapper
             foreach (MappingElement element in List)
             {
                 if (element.SourceValue != null && element.TargetValue != null)
-                    if (element.SourceValue.ToString() != element.TargetValue.ToString())
+                    if (element.SourceValue != element.TargetValue)
                         return false;
             }
 
