@@ -276,9 +276,8 @@ namespace Obtanix.SidAnalyzer
         /// </summary>
         void FindSourceIndexesAssigned()
         {
-            // Fixed at 15 blocks, matching the length of sourceOutputBlockValues; a larger value
-            // would index past that array.
-            int lengthOfSourceArray = 15 - 1;
+            // One Difference Detection block for each entry of sourceOutputBlockValues.
+            int lengthOfSourceArray = sourceOutputBlockValues.Length - 1;
             string valueOfNotAssigned = "Not Used";
 
             for (int index = 0; index <= lengthOfSourceArray; index++)
@@ -302,7 +301,7 @@ namespace Obtanix.SidAnalyzer
         {
             // Find the indexes in target that still not assigned 
             // The length of array must be 15 so the source list must have 15 items or less
-            int lengthOfTargetArray = 15 - 1;
+            int lengthOfTargetArray = targetOutputBlockValues.Length - 1;
             string valueOfNotAssigned = "Not Used";
 
             for (int index = 0; index <= lengthOfTargetArray; index++)
