@@ -16,7 +16,7 @@ namespace Obtanix.SidAnalyzer
   /// </summary>
   public abstract class ParameterConversion : ParameterDifference
   {
-    protected Obtanix.Sid.Descriptors.ParameterDescriptor ParameterDescriptor { get; set; }
+    protected new Obtanix.Sid.Descriptors.ParameterDescriptor ParameterDescriptor { get; set; }
     protected ISettingsAccess2 SettingsAccess { get; set; }
     protected ConverterData SettingsFileData { get; set; }
     protected List<ConversionElement> MapData { get; set; }
